@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ClearEffect : MonoBehaviour
+{
+
+    public void StartEffect()
+    {
+        Destroy( gameObject );
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class EF_LookAtCameraoffset : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+	
+	public Quaternion LookAtCam(Vector3 basePos)
+	{
+		GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
+		Quaternion rot = Quaternion.FromToRotation(basePos,cam.transform.position);
+		
+		return rot;
+	}
+}
