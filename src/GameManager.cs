@@ -48,7 +48,7 @@ public class GameManager : MonoBehaviour {
 		Physics.gravity = -Vector3.up * gravity;
 		
 		GetComponent<GUIManager>().OnGameStart = OnGameStart;
-		GetComponent<CheckClear>().OnGameOver = OnGameOver;
+		GetComponent<CheckClear>().OnGameOver = () => OnGameOver();
 
 		GetComponent<CameraManager>().SetHomeY(GetComponent<CameraManager>().initPosition.y + flameHeight*Mathf.Min(Mathf.Floor(PlayerPrefs.GetInt("nextStage") / 4.0f), 10));
 
