@@ -1,0 +1,102 @@
+using UnityEngine;
+using System.Collections;
+
+public class InputManager : MonoBehaviour {
+	private Vector3 pressPosition;
+
+	private readonly float tapDistance = 10.0f;
+
+	#region Coroutine
+	private IEnumerator OnSelectMapTutorial() {
+		while(TappedStage() != 0)
+			yield return null;
+		ChooseStage(0);
+	}
+
+	private IEnumerator OnStartMapInput() {
+		while(true) {
+			int stage = TappedStage();
+			if(stage >= 0)
+				ChooseStage(stage);
+			yield return null;
+		}
+	}
+
+	private IEnumerator OnStartRotationInput() {
+		while(true) {
+			Act(Gesture(), null);
+			yield return null;
+		}
+	}
+
+	private IEnumerator OnRotateUpTutorial() {
+		while(!Act(Gesture(), "up"))
+			yield return null;
+	}
+
+	private IEnumerator OnRotateRightTutorial() {
+		while(!Act(Gesture(), "right"))
+			yield return null;
+	}
+
+	private IEnumerator OnSpeedUpTutorial() {
+		while(!Act(Gesture(), "tap"))
+			yield return null;
+	}
+	#endregion
+
+	#region Method
+	// The gesture that ends in this frame: "tap", "up", "down", "left", "right", or null.
+	private string Gesture() {
+		if(Input.GetMouseButtonDown(0))
+			pressPosition = Input.mousePosition;
+		if(!Input.GetMouseButtonUp(0) || GetComponent<GUIManager>().IsPose())
+			return null;
+		Vector3 move = Input.mousePosition - pressPosition;
+		if(Mathf.Abs(move.x) < tapDistance && Mathf.Abs(move.y) < tapDistance)
+			return "tap";
+		if(Mathf.Abs(move.x) > Mathf.Abs(move.y))
+			return move.x > 0 ? "right" : "left";
+		return move.y > 0 ? "up" : "down";
+	}
+
+	// Does the gesture when it is the wanted one (any one when wanted is null), and tells whether it did.
+	private bool Act(string gesture, string wanted) {
+		if(gesture == null || (wanted != null && gesture != wanted))
+			return false;
+		CameraManager cameraManager = GetComponent<CameraManager>();
+		Vector3 right = GetComponent<MapManager>().StartRotation() * Vector3.right;
+		Vector3 up = GetComponent<MapManager>().StartRotation() * Vector3.up;
+		if(gesture == "tap") {
+			cameraManager.SpeedUp();
+			GameObject.Find("SoundManager").GetComponent<SoundManager>().PlaySpeedUp();
+		} else if(gesture == "up") {
+			cameraManager.target.GetComponent<RotationObject>().Turn(-right);
+		} else if(gesture == "down") {
+			cameraManager.target.GetComponent<RotationObject>().Turn(right);
+		} else if(gesture == "right") {
+			cameraManager.target.GetComponent<RotationObject>().Turn(-up);
+		} else {
+			cameraManager.target.GetComponent<RotationObject>().Turn(up);
+		}
+		return true;
+	}
+
+	// The 0-based stage of the unlocked runway tapped in this frame, or -1.
+	private int TappedStage() {
+		RaycastHit hit;
+		if(Gesture() != "tap" || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
+			return -1;
+		for(Transform t = hit.collider.transform; t != null; t = t.parent) {
+			if(t.name.StartsWith("runway"))
+				return int.Parse(t.name.Substring("runway".Length)) - 1;
+		}
+		return -1;
+	}
+
+	private void ChooseStage(int stage) {
+		GetComponent<MapManager>().SetStage(stage);
+		GetComponent<GameManager>().StartCoroutine("OnStageStart");
+	}
+	#endregion
+}
