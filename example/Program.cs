@@ -48,7 +48,7 @@ public static class Player {
 
 	// What the player sees: the GUI textures of the last frame, then the objects in view, nearest first.
 	public static List<string> See() {
-		List<string> lines = Host.Drawn.Where(d => d.alpha > 0)
+		List<string> lines = Host.Drawn.Where(d => d.alpha > 0 && d.rect.y < Screen.height && d.rect.y + d.rect.height > 0)
 			.Select(d => string.Format("gui {0} at ({1:0}, {2:0}) size {3:0} x {4:0} alpha {5:0.00}", d.texture.name, d.rect.x, d.rect.y, d.rect.width, d.rect.height, d.alpha)).ToList();
 		Camera camera = Camera.main;
 		var seen = Host.Objects().Where(o => o.activeInHierarchy && o.renderer != null && o.renderer.enabled)

@@ -203,12 +203,15 @@ public class Texture : Object {
 	public TextureWrapMode wrapMode;
 }
 
+// Like Unity, vertices and uv are read and written as copies.
 public class Mesh : Object {
-	public Vector3[] vertices = new Vector3[0];
-	public Vector2[] uv = new Vector2[0];
+	Vector3[] v = new Vector3[0];
+	Vector2[] u = new Vector2[0];
 	internal MeshFilter owner;
+	public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])value.Clone(); }
+	public Vector2[] uv { get => (Vector2[])u.Clone(); set => u = (Vector2[])value.Clone(); }
 	public Mesh() { }
-	internal Mesh(Mesh m) { name = m.name; vertices = (Vector3[])m.vertices.Clone(); uv = (Vector2[])m.uv.Clone(); }
+	internal Mesh(Mesh m) { name = m.name; v = m.vertices; u = m.uv; }
 }
 
 public class MeshFilter : Component {

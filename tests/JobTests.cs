@@ -61,6 +61,9 @@ public class JobTests {
 
 		Game.Match();
 		Assert.True(Game.Printed("sound: speedUp"));
+		float z = Game.Main.transform.position.z;
+		Player.Wait(0.2f);
+		Assert.True(Game.Main.transform.position.z - z > 4);
 		Assert.True(Game.WaitFor(() => Game.Get<MapManager>().GetTaretIndex() == 1, 5));
 		Assert.False(Glass(1, 1).enabled);
 		Assert.True(Game.Printed("sound: success"));
