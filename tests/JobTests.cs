@@ -104,10 +104,10 @@ public class JobTests {
 	public void StageClearScoresAndUnlocks() {
 		Game.Played(0);
 		Game.StartStage(0);
-		bool star = false;
 		Game.ClearStage();
 		int score = Game.Get<ScoreManager>().GetScore();
 		Assert.InRange(score, 1, 5);
+		Assert.Equal(score, Host.Output.Count(line => line == "sound: score"));
 		Assert.Equal(score, PlayerPrefs.GetInt("scoreInStage0"));
 		Assert.Equal(1, PlayerPrefs.GetInt("nextStage"));
 		Assert.True(Game.Printed("sound: stageAppear"));
