@@ -86,7 +86,7 @@ public static class Physics {
 		foreach (var c in Live(Host.Objects().SelectMany(g => g.comps).OfType<Collider>())) {
 			float t = c.Hit(ray);
 			if (t >= 0 && (hitInfo.collider == null || t < hitInfo.distance))
-				hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * t, distance = t };
+				hitInfo = new RaycastHit { collider = c, distance = t };
 		}
 		return hitInfo.collider != null;
 	}
@@ -238,10 +238,9 @@ public class AudioSource : Behaviour {
 	float v = 1;
 	public AudioClip clip;
 	public bool loop;
-	public bool isPlaying { get; private set; }
 	public float volume { get => v; set => v = Mathf.Clamp01(value); }
-	public void Play() { isPlaying = true; Host.Print("sound: " + clip.name); }
-	public void Stop() => isPlaying = false;
+	public void Play() => Host.Print("sound: " + clip.name);
+	public void Stop() { }
 }
 
 public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }

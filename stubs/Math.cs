@@ -114,9 +114,7 @@ public struct Ray {
 
 public struct RaycastHit {
 	public Collider collider;
-	public Vector3 point;
 	public float distance;
-	public Transform transform => collider.transform;
 }
 
 public static class Mathf {
@@ -126,13 +124,8 @@ public static class Mathf {
 	public static float Cos(float f) => MathF.Cos(f);
 	public static float Pow(float f, float p) => MathF.Pow(f, p);
 	public static float Floor(float f) => MathF.Floor(f);
-	public static float Sqrt(float f) => MathF.Sqrt(f);
 	public static float Min(float a, float b) => a < b ? a : b;
-	public static float Max(float a, float b) => a > b ? a : b;
 	public static float Abs(float f) => Math.Abs(f);
-	public static int Min(int a, int b) => Math.Min(a, b);
-	public static int Max(int a, int b) => Math.Max(a, b);
-	public static int Abs(int i) => Math.Abs(i);
 	public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 }
