@@ -28,8 +28,9 @@ public class BreakTarget : MonoBehaviour {
 	}
 
 	public void FailEffect() {
-		Glass().renderer.material = new Material(Glass().renderer.material);
-		Glass().renderer.material.color = failColor;
+		Renderer glass = Glass().renderer;
+		glass.material = new Material(glass.material);
+		glass.material.color = failColor;
 	}
 	#endregion
 

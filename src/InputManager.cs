@@ -64,20 +64,12 @@ public class InputManager : MonoBehaviour {
 	private bool Act(string gesture, string wanted) {
 		if(gesture == null || (wanted != null && gesture != wanted))
 			return false;
-		CameraManager cameraManager = GetComponent<CameraManager>();
-		Vector3 right = GetComponent<MapManager>().StartRotation() * Vector3.right;
-		Vector3 up = GetComponent<MapManager>().StartRotation() * Vector3.up;
 		if(gesture == "tap") {
-			cameraManager.SpeedUp();
+			GetComponent<CameraManager>().SpeedUp();
 			GameObject.Find("SoundManager").GetComponent<SoundManager>().PlaySpeedUp();
-		} else if(gesture == "up") {
-			cameraManager.target.GetComponent<RotationObject>().Turn(-right);
-		} else if(gesture == "down") {
-			cameraManager.target.GetComponent<RotationObject>().Turn(right);
-		} else if(gesture == "right") {
-			cameraManager.target.GetComponent<RotationObject>().Turn(-up);
 		} else {
-			cameraManager.target.GetComponent<RotationObject>().Turn(up);
+			Vector3 axis = gesture == "up" ? -Vector3.right : gesture == "down" ? Vector3.right : gesture == "right" ? -Vector3.up : Vector3.up;
+			GetComponent<CameraManager>().target.GetComponent<RotationObject>().Turn(GetComponent<MapManager>().StartRotation() * axis);
 		}
 		return true;
 	}
