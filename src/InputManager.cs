@@ -46,11 +46,11 @@ public class InputManager : MonoBehaviour {
 	#endregion
 
 	#region Method
-	// The gesture that ends in this frame: "tap", "up", "down", "left", "right", or null.
+	// The gesture that ends in this frame: "tap", "up", "down", "left", "right", or null (also for a touch that a GUI button holds).
 	private string Gesture() {
 		if(Input.GetMouseButtonDown(0))
 			pressPosition = Input.mousePosition;
-		if(!Input.GetMouseButtonUp(0) || GetComponent<GUIManager>().IsPose())
+		if(!Input.GetMouseButtonUp(0) || GUIUtility.hotControl != 0 || GetComponent<GUIManager>().IsPose())
 			return null;
 		Vector3 move = Input.mousePosition - pressPosition;
 		if(Mathf.Abs(move.x) < tapDistance && Mathf.Abs(move.y) < tapDistance)

@@ -247,13 +247,23 @@ public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 public class GUISkin : Object { }
 
+// The button that a touch is pressed on holds the touch until its release.
+public static class GUIUtility {
+	public static int hotControl { get; set; }
+}
+
 // Rectangles in pixels from the top-left. A button takes the release of the touch inside it, once a frame.
 public static class GUI {
 	public static GUISkin skin;
 	public static Color color = Color.white;
 	internal static bool used;
+	internal static int controls;
 	public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend = true) =>
 		Host.Drawn.Add(new Host.Draw { texture = image, rect = position, alpha = color.a });
-	public static bool Button(Rect position, string text) => !used && Input.up && position.Contains(Input.touch) && (used = true);
+	public static bool Button(Rect position, string text) {
+		controls++;
+		if (Input.down && GUIUtility.hotControl == 0 && position.Contains(Input.touch)) GUIUtility.hotControl = controls;
+		return !used && Input.up && position.Contains(Input.touch) && (used = true);
+	}
 	public static bool Button(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill); return Button(position, ""); }
 }

@@ -41,6 +41,7 @@ public static class Host {
 		Input.x = Input.y = 0;
 		Input.now = Input.was = Input.down = Input.up = false;
 		GUI.skin = null;
+		GUIUtility.hotControl = 0;
 		Physics.gravity = new(0, -9.81f, 0);
 		Social.Active = null;
 	}
@@ -57,6 +58,7 @@ public static class Host {
 		Input.was = Input.now;
 		Drawn.Clear();
 		GUI.used = false;
+		GUI.controls = 0;
 		GUI.color = Color.white;
 		var all = Objects().SelectMany(g => g.comps).ToList();
 		var mbs = all.OfType<MonoBehaviour>().ToList();
@@ -68,6 +70,7 @@ public static class Host {
 		foreach (var r in all.OfType<Renderer>()) if (r.enabled && r.gameObject.activeInHierarchy) Each(Behaviours(new[] { r.gameObject }), "OnWillRenderObject");
 		Each(mbs, "OnRenderObject");
 		Each(mbs, "OnGUI");
+		if (Input.up) GUIUtility.hotControl = 0;
 		float now = Time.time + 1e-4f;
 		var due = doomed.FindAll(d => d.t <= now);
 		doomed.RemoveAll(d => d.t <= now);

@@ -149,6 +149,7 @@ public class JobTests {
 		Vector3 at = Game.Main.transform.position;
 		Player.Wait(1);
 		Assert.Equal(at, Game.Main.transform.position);
+		Assert.False(Game.Printed("sound: speedUp"));
 		Assert.True(Drawn("stopBox"));
 		Player.Tap(320, 400);
 		Assert.Equal(1, Time.timeScale);
