@@ -24,23 +24,27 @@ public class InputManager : MonoBehaviour {
 
 	private IEnumerator OnStartRotationInput() {
 		while(true) {
-			Act(Gesture(), null);
+			Act(Gesture(), null, GetComponent<CameraManager>().target);
 			yield return null;
 		}
 	}
 
 	private IEnumerator OnRotateUpTutorial() {
-		while(!Act(Gesture(), "up"))
-			yield return null;
+		return Tutorial("up");
 	}
 
 	private IEnumerator OnRotateRightTutorial() {
-		while(!Act(Gesture(), "right"))
-			yield return null;
+		return Tutorial("right");
 	}
 
 	private IEnumerator OnSpeedUpTutorial() {
-		while(!Act(Gesture(), "tap"))
+		return Tutorial("tap");
+	}
+
+	// Waits for the wanted gesture on the cube of this stage; after a game over that cube is gone and the wait does nothing.
+	private IEnumerator Tutorial(string wanted) {
+		GameObject cube = GetComponent<CameraManager>().target;
+		while(!Act(Gesture(), wanted, cube))
 			yield return null;
 	}
 	#endregion
@@ -60,16 +64,16 @@ public class InputManager : MonoBehaviour {
 		return move.y > 0 ? "up" : "down";
 	}
 
-	// Does the gesture when it is the wanted one (any one when wanted is null), and tells whether it did.
-	private bool Act(string gesture, string wanted) {
-		if(gesture == null || (wanted != null && gesture != wanted))
+	// Does the gesture on the cube's stage when it is the wanted one (any one when wanted is null), and tells whether it did.
+	private bool Act(string gesture, string wanted, GameObject cube) {
+		if(gesture == null || cube == null || (wanted != null && gesture != wanted))
 			return false;
 		if(gesture == "tap") {
 			GetComponent<CameraManager>().SpeedUp();
 			GameObject.Find("SoundManager").GetComponent<SoundManager>().PlaySpeedUp();
 		} else {
 			Vector3 axis = gesture == "up" ? -Vector3.right : gesture == "down" ? Vector3.right : gesture == "right" ? -Vector3.up : Vector3.up;
-			GetComponent<CameraManager>().target.GetComponent<RotationObject>().Turn(GetComponent<MapManager>().StartRotation() * axis);
+			cube.GetComponent<RotationObject>().Turn(GetComponent<MapManager>().StartRotation() * axis);
 		}
 		return true;
 	}

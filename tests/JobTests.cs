@@ -82,12 +82,16 @@ public class JobTests {
 	public void RotationTutorialClearsTheFirstBox() {
 		Game.Start(("nextStage", 0), ("SelectMapTutorial", 1));
 		Game.StartStage(0);
+		Assert.True(Game.WaitFor(() => Game.Printed("sound: hit"), 10) && Game.WaitFor(() => Game.Get<GUIManager>().mapFlag, 3));
+		Game.TapObject("runway1/CubeWireMergeA");
+		Player.Wait(2.2f);
 		TutorialFinger finger = Game.Get<TutorialFinger>();
 		Assert.Equal(new Vector3(270, 270, 0), Game.Get<CheckClear>().GetClearRotation());
 		Assert.True(finger.Flick.activeSelf && finger.GoalTarget.activeSelf);
 		Assert.Equal(finger.rotateUpPosition, finger.Flick.transform.localPosition);
 		Player.Flick("up");
 		Player.Wait(0.6f);
+		Assert.Equal(0, Quaternion.Angle(Quaternion.AngleAxis(-90, Vector3.right), Game.Cube.transform.rotation), 3);
 		Assert.Equal(finger.rotateRightPosition, finger.Flick.transform.localPosition);
 		Player.Flick("right");
 		Player.Wait(0.2f);
