@@ -46,18 +46,24 @@ public static class Player {
 		Host.Frame(FrameTime);
 	}
 
-	// What the player sees: the GUI textures of the last frame, then the objects in view, nearest first.
+	// What the player sees: the GUI textures of the last frame, then the objects in view of the main camera and
+	// then of the UI camera, nearest first.
 	public static List<string> See() {
 		List<string> lines = Host.Drawn.Where(d => d.alpha > 0 && d.rect.y < Screen.height && d.rect.y + d.rect.height > 0)
 			.Select(d => string.Format("gui {0} at ({1:0}, {2:0}) size {3:0} x {4:0} alpha {5:0.00}", d.texture.name, d.rect.x, d.rect.y, d.rect.width, d.rect.height, d.alpha)).ToList();
-		Camera camera = Camera.main;
-		var seen = Host.Objects().Where(o => o.activeInHierarchy && o.renderer != null && o.renderer.enabled)
+		Seen(Camera.main, false, lines);
+		Seen(GameObject.Find("UICamera").camera, true, lines);
+		return lines;
+	}
+
+	// As a culling mask: the UI camera draws the UI layer alone, the main camera all the rest. A faded material is not seen.
+	static void Seen(Camera camera, bool ui, List<string> lines) {
+		var seen = Host.Objects().Where(o => o.activeInHierarchy && o.renderer != null && o.renderer.enabled && (o.layer == Scene.UILayer) == ui && o.renderer.material.color.a > 0)
 			.Select(o => new { o, pixel = camera.WorldToScreenPoint(o.transform.position) })
 			.Where(s => s.pixel.z > 0 && s.pixel.z < SeeDistance && s.pixel.x >= 0 && s.pixel.x <= Screen.width && s.pixel.y >= 0 && s.pixel.y <= Screen.height)
 			.OrderBy(s => s.pixel.z);
 		foreach (var s in seen)
 			lines.Add(string.Format("see {0} at ({1:0}, {2:0}) rotation {3}", Path(s.o.transform), s.pixel.x, Screen.height - s.pixel.y, s.o.transform.eulerAngles));
-		return lines;
 	}
 
 	static string Path(Transform t) {

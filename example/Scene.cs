@@ -6,6 +6,8 @@ using System.Linq;
 using UnityEngine;
 
 public static class Scene {
+	// The layer that the UI camera alone draws (Unity's built-in "UI").
+	public const int UILayer = 5;
 	static readonly string[] signs = {"aries", "taurus", "gemini", "cancer", "leo", "virgo", "libra", "scorpio", "sagittarius", "capricorn", "aquarius", "pisces"};
 
 	static GameObject Make(string name, GameObject parent, Vector3 localPosition) {
@@ -88,13 +90,18 @@ public static class Scene {
 		return marker;
 	}
 
+	static void Layer(GameObject go, int layer) {
+		go.layer = layer;
+		for (int i = 0; i < go.transform.childCount; i++) Layer(go.transform.GetChild(i).gameObject, layer);
+	}
+
 	static AudioClip Clip(string name) {
 		return new AudioClip { name = name };
 	}
 
 	// Builds the scene and returns the main camera's object. The caller wakes it (Host.Wake).
 	public static GameObject Build() {
-		GameObject ui = Make("UICamera", null, new Vector3(0, -1000, 0));
+		GameObject ui = Make("UICamera", null, Vector3.zero);
 		ui.AddComponent<Camera>();
 
 		GameObject main = Make("Main Camera", null, new Vector3(0, 150, -800));
@@ -189,6 +196,8 @@ public static class Scene {
 		finger.Target = Marker("Target", null);
 		finger.GoalTarget.SetActive(false);
 		finger.Target.SetActive(false);
+		Layer(ui, UILayer);
+		Layer(clear.scoreEffectPrefab, UILayer);
 		return main;
 	}
 }

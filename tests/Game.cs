@@ -45,6 +45,12 @@ static class Game {
 		Player.Wait(1.5f);
 	}
 
+	// The pixel from the top-left where `screen` sees the object at that path, or null.
+	public static string Seen(string path) {
+		string line = Player.See().FirstOrDefault(l => l.StartsWith("see " + path + " at "));
+		return line == null ? null : line.Split(" at ")[1].Split(" rotation")[0];
+	}
+
 	public static void TapObject(string path) {
 		Vector3 pixel = Camera.main.WorldToScreenPoint(GameObject.Find(path).transform.position);
 		Player.Tap(pixel.x, Screen.height - pixel.y);

@@ -30,11 +30,13 @@ public class JobTests {
 	public void MapTutorialThenStageChoice() {
 		Game.Start();
 		Game.ToMap();
-		Assert.True(Game.Get<TutorialFinger>().Tap.activeSelf);
+		Assert.Equal("(227, 789)", Game.Seen("UICamera/Tap"));
+		Assert.Null(Game.Seen("UICamera/Score/ScoreIcon1"));
 		Game.TapObject("runway1/CubeWireMergeA");
 		Player.Wait(2.2f);
 		Assert.True(Game.Get<GUIManager>().stageFlag);
-		Assert.False(Game.Get<TutorialFinger>().Tap.activeSelf);
+		Assert.Null(Game.Seen("UICamera/Tap"));
+		Assert.Equal("(123, 76)", Game.Seen("UICamera/Score/ScoreIcon1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SelectMapTutorial"));
 
 		Game.Played(1);
@@ -172,7 +174,7 @@ public class JobTests {
 		Player.Tap(600, 100);
 		Player.Wait(1.5f);
 		Assert.True(Drawn("aries") && !Drawn("taurus"));
-		Assert.True(Game.Get<TutorialFinger>().Tap.activeSelf);
+		Assert.Equal("(439, 235)", Game.Seen("UICamera/Tap"));
 		Player.Tap(438, 208);
 		Player.Wait(0.1f);
 		Assert.True(Drawn("share aries"));
@@ -236,10 +238,9 @@ public class JobTests {
 	public void ShareButtonBlinks() {
 		Game.Played(4, ("BlinkFlag", 1));
 		Game.ToMap();
-		Renderer blink = Game.Get<GameManager>().blinkEffect.renderer;
-		Assert.True(Game.WaitFor(() => blink.enabled, 1) && Game.WaitFor(() => !blink.enabled, 1));
+		Assert.True(Game.WaitFor(() => Game.Seen("UICamera/BlinkEffect") == "(576, 57)", 1) && Game.WaitFor(() => Game.Seen("UICamera/BlinkEffect") == null, 1));
 		Player.Tap(600, 100);
-		Assert.False(Game.WaitFor(() => blink.enabled, 1.5f));
+		Assert.False(Game.WaitFor(() => Game.Seen("UICamera/BlinkEffect") != null, 1.5f));
 	}
 
 	[Fact]
