@@ -66,6 +66,11 @@ public static class Player {
 			lines.Add(string.Format("see {0} at ({1:0}, {2:0}) rotation {3}", Path(s.o.transform), s.pixel.x, Screen.height - s.pixel.y, s.o.transform.eulerAngles));
 	}
 
+	// Quitting the game: Unity writes the prefs then.
+	public static void Quit() {
+		PlayerPrefs.Save();
+	}
+
 	static string Path(Transform t) {
 		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 	}
@@ -85,12 +90,13 @@ public static class Player {
 public static class Program {
 	public static void Main(string[] args) {
 		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cube-puzzle");
+		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "cube-puzzle");
 		Player.Start(data);
 		Console.WriteLine("progress is kept in " + data);
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			if (!Player.Command(line.Trim())) Console.WriteLine("commands: tap X Y, flick up|down|left|right, wait S, screen");
 		}
+		Player.Quit();
 	}
 }

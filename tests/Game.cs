@@ -22,6 +22,13 @@ static class Game {
 		return Main = Player.Start(Data);
 	}
 
+	// Quits the game, then starts it again on the progress it wrote.
+	public static GameObject Restart() {
+		Player.Quit();
+		Host.Reset();
+		return Main = Player.Start(Data);
+	}
+
 	// Past the tutorials, with the given next stage.
 	public static GameObject Played(int nextStage, params (string, int)[] more) {
 		return Start(more.Concat(new[] { ("nextStage", nextStage), ("SelectMapTutorial", 1), ("RotateTutorial", 1) }).ToArray());

@@ -137,6 +137,7 @@ public class JobTests {
 		Assert.Equal(home + 300, Game.Main.transform.position.y, 2);
 		Assert.Equal(450, GameObject.Find("Flame").transform.position.y, 2);
 		Assert.True(Game.Printed("play games: achievement ACHIEVEMENT_ID_1 +5 = 5"));
+		Game.Restart();
 		Assert.Equal(1, PlayerPrefs.GetInt("BlinkFlag"));
 
 		Game.Played(46);
@@ -168,7 +169,7 @@ public class JobTests {
 
 	[Fact]
 	public void PicturesAndSharing() {
-		Game.Played(4);
+		Game.Played(4, ("BlinkFlag", 1));
 		Game.ToMap();
 		Player.Wait(1);
 		Player.Tap(600, 100);
@@ -188,6 +189,9 @@ public class JobTests {
 		Player.Tap(50, 1000);
 		Player.Wait(0.1f);
 		Assert.False(Drawn("share aries"));
+		Game.Restart();
+		Assert.Equal(1, PlayerPrefs.GetInt("ConstellationTutorial"));
+		Assert.Equal(0, PlayerPrefs.GetInt("BlinkFlag"));
 	}
 
 	[Fact]
