@@ -187,7 +187,8 @@ public static class Scene {
 		clear.runwayFlameMaterial = Blank("runwayFlame");
 		clear.flame = flame;
 		clear.flameMaterial = flameMaterial;
-		clear.ToBeContinued = Prefab(Shape("ToBeContinued", null, new Vector3(0, 3600, 100)));
+		// Where a 48th runway would stand, in the map's view from the top floor's home.
+		clear.ToBeContinued = Prefab(Shape("ToBeContinued", null, new Vector3(45, 3300, 0)));
 
 		TutorialFinger finger = main.AddComponent<TutorialFinger>();
 		finger.Tap = Marker("Tap", ui);

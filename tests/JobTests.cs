@@ -143,7 +143,7 @@ public class JobTests {
 		Game.Played(46);
 		Game.StartStage(46);
 		Game.ClearStage();
-		Assert.NotNull(GameObject.Find("ToBeContinued(Clone)"));
+		Assert.NotNull(Game.Seen("ToBeContinued(Clone)"));
 		Assert.True(Game.Printed("play games: achievement ACHIEVEMENT_ID_12 +5 = 5"));
 	}
 
