@@ -105,8 +105,8 @@ public class ScoreManager : MonoBehaviour {
         // Not awaited, so the fade-in runs alongside the bar movement.
         StartCoroutine("Show");
 
-        // Runs until the bar passes -barStartX, which is -2.6 in world x.
-        while (Bar.transform.position.x > -barStartX) {
+        // Runs until the bar passes -barStartX, which is -2.6 in the parent's local x.
+        while (Bar.transform.localPosition.x > -barStartX) {
             {
                 for (int i = 0; i < Scores.Length; i++) {
                     if (i == Scores.Length - 1) {//最後のときは画面外を目指す

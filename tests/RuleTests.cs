@@ -68,6 +68,10 @@ public class RuleTests {
 			score.EndStage();
 			Assert.Equal(expected, score.GetScore());
 		}
+		score.Bar.transform.parent.localScale = new Vector3(2, 2, 2);
+		score.StartCoroutine(score.KeepScore());
+		Player.Wait(30);
+		Assert.InRange(score.Bar.transform.localPosition.x, -2.7f, -2.6f);
 	}
 
 	[Fact]
