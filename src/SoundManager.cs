@@ -114,6 +114,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     public void VolumeUpBGMRhythm() {
+        StopCoroutine("VolumeDownBGMRhythmIE");
         StartCoroutine("VolumeUpBGMRhythmIE");
     }
 
@@ -127,6 +128,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     public void VolumeDownBGMRhythm() {
+        StopCoroutine("VolumeUpBGMRhythmIE");
         StartCoroutine("VolumeDownBGMRhythmIE");
     }
 

@@ -236,6 +236,11 @@ public class JobTests {
 		Player.Tap(320, 680);
 		Player.Wait(2.1f);
 		Assert.Equal(0, rhythm.volume);
+		rhythm.gameObject.SendMessage("VolumeUpBGMRhythm");
+		Player.Wait(0.5f);
+		rhythm.gameObject.SendMessage("VolumeDownBGMRhythm");
+		Player.Wait(2.1f);
+		Assert.Equal(0, rhythm.volume);
 	}
 
 	[Fact]
