@@ -191,7 +191,7 @@ public class StageClearEffect : MonoBehaviour {
 
   public IEnumerator ChangeWallMaterial() {
     while (true) {
-      if (alphaTime != Time.time && !guiManager.IsMap())
+      if (!guiManager.IsMap())
         wallForStartStage.SetFloat("_Alpha", GetAlpha() * 0.7f);
 
       yield return null;

@@ -54,6 +54,7 @@ public class JobTests {
 	public void FlyingAStage() {
 		Game.Played(0);
 		Game.StartStage(0);
+		Assert.InRange(Game.Get<StageClearEffect>().wallForStartStage.GetFloat("_Alpha"), 0, 0.1f);
 		Player.Flick("up");
 		Player.Wait(0.3f);
 		Assert.Equal(0, Quaternion.Angle(Quaternion.AngleAxis(-90, Vector3.right), Game.Cube.transform.rotation), 3);
