@@ -296,6 +296,7 @@ public class GameManager : MonoBehaviour {
 		{
 			DestroyObject(glasses[i]);
 		}
+		glasses.Clear();
 	}
 
 	private void OnTargetClear() {
