@@ -13,7 +13,7 @@ public class EF_LookAtCameraoffset : MonoBehaviour {
 	public Quaternion LookAtCam(Vector3 basePos)
 	{
 		GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
-		Quaternion rot = Quaternion.FromToRotation(basePos,cam.transform.position);
+		Quaternion rot = Quaternion.FromToRotation(Vector3.forward,cam.transform.position - basePos);
 		
 		return rot;
 	}

@@ -104,6 +104,6 @@ public class RuleTests {
 
 		Vector3 from = new Vector3(10, 0, 0);
 		Quaternion look = effect.GetComponent<EF_LookAtCameraoffset>().LookAtCam(from);
-		Assert.True(Vector3.Distance(Game.Main.transform.position.normalized, (look * from).normalized) < 0.001f);
+		Assert.True(Vector3.Distance((Game.Main.transform.position - from).normalized, look * Vector3.forward) < 0.001f);
 	}
 }
