@@ -15,7 +15,7 @@ public class CheckClear : MonoBehaviour
     public Vector3[] ClearRotation;
     GameObject rotateTarget;
 
-    private int i = 0;
+    private int targetIndex = 0;
 
     private MapManager mapManager;
 
@@ -263,9 +263,9 @@ public class CheckClear : MonoBehaviour
 
     public void Check()
     {
-        if (NearEnoughtToClear())
+        if (NearEnoughToClear())
         {
-            i++;
+            targetIndex++;
             OnTargetClear();
         }
         else
@@ -276,21 +276,21 @@ public class CheckClear : MonoBehaviour
 
     public bool IsStageClear()
     {
-        return (ClearRotation.Length == i);
+        return (ClearRotation.Length == targetIndex);
     }
 
     public Vector3 GetClearRotation()
     {
         if (IsStageClear())
         {
-            return new Vector3(0, 0, 0);
+            return Vector3.zero;
         }
-        return ClearRotation[i];
+        return ClearRotation[targetIndex];
     }
 
     public void Reset()
     {
-        i = 0;
+        targetIndex = 0;
         int simpleCubeIndex = Array.IndexOf(simpleCubeNames, rotateTarget.name.Replace("(Clone)", string.Empty));
         for (int j = 0; j < ClearRotation.Length; ++j)
         {
@@ -298,15 +298,13 @@ public class CheckClear : MonoBehaviour
             if (simpleCubeIndex >= 0)
             {
                 var rot = SimpleClearRotations[simpleCubeNames[simpleCubeIndex]];
-                var randomPop = UnityEngine.Random.Range(0, rot.Count);
-                var list = rot[randomPop];
-                clearVector = list[0];
+                clearVector = rot[UnityEngine.Random.Range(0, rot.Count)][0];
             }
             else
             {
                 clearVector = new Vector3(UnityEngine.Random.Range(0, 4) * 90, UnityEngine.Random.Range(0, 4) * 90, 0.0f);
             }
-            if ((j == 0 && clearVector != new Vector3(0.0f, 0.0f, 0.0f)) || (j != 0 && Vector3.Distance(clearVector, ClearRotation[j - 1]) > 10f))
+            if ((j == 0 && clearVector != Vector3.zero) || (j != 0 && Vector3.Distance(clearVector, ClearRotation[j - 1]) > 10f))
             {
                 ClearRotation[j] = clearVector;
             }
@@ -321,7 +319,7 @@ public class CheckClear : MonoBehaviour
         }
     }
 
-    bool NearEnoughtToClear()
+    bool NearEnoughToClear()
     {
         var goalIndex = Array.IndexOf(simpleCubeNames, rotateTarget.name.Replace("(Clone)", string.Empty));
         if (goalIndex >= 0)
@@ -329,18 +327,18 @@ public class CheckClear : MonoBehaviour
             var allSimilarClearRotation = SimpleClearRotations[simpleCubeNames[goalIndex]];
             foreach (List<Vector3> clearRotation in allSimilarClearRotation)
             {
-                bool match = false;
-                bool _match = false;
+                bool goalMatch = false;
+                bool targetMatch = false;
                 foreach (Vector3 curClear in clearRotation){
                     if (Quaternion.Angle(mapManager.StartRotation() * Quaternion.Euler(curClear), Quaternion.Euler(GetClearRotation())) < ClearEase)
                     {
-                        match = true;
+                        goalMatch = true;
                     }
                     if (Quaternion.Angle(mapManager.StartRotation() * Quaternion.Euler(curClear), rotateTarget.transform.rotation) < ClearEase)
                     {
-                        _match = true;
+                        targetMatch = true;
                     }
-                    if(match && _match){
+                    if(goalMatch && targetMatch){
                         return true;
                     }
                 }
