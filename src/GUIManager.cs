@@ -33,7 +33,7 @@ public class GUIManager : MonoBehaviour {
 	Vector2 achievementCenter=new Vector2(0.1f,0.1f*Screen.width/Screen.height);
 	float achievementLength=0.04f;
 	Vector2 cubeCenter=new Vector2(0.5f,0.4f);
-	float cubeLenght=0.15f;
+	float cubeLength=0.15f;
 	float constellationLength=0.09f;
 	string suffix=".png";
 	Vector2 buttonPosition=new Vector2(0.85f,0.001f);
@@ -67,7 +67,7 @@ public class GUIManager : MonoBehaviour {
 		gameManager = GetComponent<GameManager>();
 		gameManager.StopBlink();
 
-		for(var i = 0; i < 12; i++){
+		for(var i = 0; i < pictureNames.Length; i++){
 			yield return StartCoroutine("CopyToTemporary",pictureNames[i]+suffix);
 		}
 	}
@@ -126,7 +126,7 @@ public class GUIManager : MonoBehaviour {
 						
 					}
 					if (GUI.Button (new Rect (0,0,w,h), string.Empty)) {
-						CanselConstellation();
+						CancelConstellation();
 					}
 				}
 				if (GUI.Button (new Rect (w*(achievementCenter.x-achievementLength*2),h*(achievementCenter.y-achievementLength*2),w*0.15f,h*0.15f), string.Empty)) {
@@ -152,12 +152,11 @@ public class GUIManager : MonoBehaviour {
 					}
 				}
 				if(picturesReady&&picturesFlag){
-					(Camera.main.GetComponent<CameraManager>()).afterRotateToGUI=delegate(){
+					Camera.main.GetComponent<CameraManager>().afterRotateToGUI=delegate(){
 						if(PlayerPrefs.GetInt("ConstellationTutorial")!=1){
 							gameManager.SendMessage("StartConstellation");
 							PlayerPrefs.SetInt("ConstellationTutorial",1);
 						}
-						return;
 					};
 					for(int i=0;i<maxPictureNumber();i++){
 						if (GUI.Button (new Rect (w*(GetConstellationCenter(i).x-constellationLength),h*(GetConstellationCenter(i).y-constellationLength),w*constellationLength*1.9f,h*constellationLength*1.3f), string.Empty)) {
@@ -230,7 +229,7 @@ public class GUIManager : MonoBehaviour {
 	public bool IsSNSReady(){
 		return !snsButtonFlag&&snsReadyFlag;
 	}
-	public void CanselConstellation(){
+	public void CancelConstellation(){
 		GameObject.Find("SoundManager").SendMessage("PlayTap");
 		snsButtonFlag=false;
 	}
@@ -239,10 +238,10 @@ public class GUIManager : MonoBehaviour {
 	}
 
 	void DrawConstellation(int i){
-		var alpha=GUI.color;
+		var color=GUI.color;
 		GUI.color=new Color(1,1,1,Blink((i*30-60)*Mathf.PI/180));
 		DrawTexture(pictures[i],GetConstellationCenter(i),constellationLength,constellationLength);
-		GUI.color=alpha;
+		GUI.color=color;
 	}
 
 	Vector2 GetConstellationCenter(int i){
@@ -256,7 +255,7 @@ public class GUIManager : MonoBehaviour {
 	}
 
 	void DrawCube(){
-		DrawTexture(cube,cubeCenter,cubeLenght,cubeLenght);
+		DrawTexture(cube,cubeCenter,cubeLength,cubeLength);
 	}
 	void DrawAchievement(){
 		DrawTexture(achievement,achievementCenter,achievementLength,achievementLength);
@@ -325,8 +324,8 @@ public class GUIManager : MonoBehaviour {
 		return (Mathf.Sin((Time.time-time)*2-gap)+1.5f)/2.5f;
 	}
 	int maxPictureNumber() {
-		if(Mathf.Floor(gameManager.GetNextStage())==47)
-			return 12;
+		if(gameManager.GetNextStage()==47)
+			return pictureNames.Length;
 		else
 			return (int)Mathf.Floor(gameManager.GetNextStage()/4f);
 	}
@@ -339,16 +338,16 @@ public class GUIManager : MonoBehaviour {
 	}
 		
 	void ShowButton(){
-		Color alpha=GUI.color;
-		GUI.color=alpha+new Color(0,0,0,-alpha.a+ShowAlpha());
+		Color color=GUI.color;
+		GUI.color=color+new Color(0,0,0,-color.a+ShowAlpha());
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),shareButton,ScaleMode.ScaleToFit,true);
-		GUI.color=alpha;
+		GUI.color=color;
 	}
 	void ConcealButton(){
-		Color alpha=GUI.color;
-		GUI.color=alpha+new Color(0,0,0,-alpha.a+ConcealAlpha());
+		Color color=GUI.color;
+		GUI.color=color+new Color(0,0,0,-color.a+ConcealAlpha());
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),shareButton,ScaleMode.ScaleToFit,true);
-		GUI.color=alpha;
+		GUI.color=color;
 	}
 	float ShowAlpha(){
 		if (gameManager.GetNextStage()>=4)
@@ -363,19 +362,19 @@ public class GUIManager : MonoBehaviour {
 			return 0;
 	}	
 	void ShowStopButton(){
-		Color alpha=GUI.color;
-		GUI.color=alpha+new Color(0,0,0,-alpha.a+ShowStopButtonAlpha());
+		Color color=GUI.color;
+		GUI.color=color+new Color(0,0,0,-color.a+ShowStopButtonAlpha());
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),buttonShadow,ScaleMode.ScaleToFit,true);
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),stopButton,ScaleMode.ScaleToFit,true);
-		GUI.color=alpha;
+		GUI.color=color;
 	}
 
 	void ConcealStopButton(){
-		Color alpha=GUI.color;
-		GUI.color=alpha+new Color(0,0,0,-alpha.a+ConcealStopButtonAlpha());
+		Color color=GUI.color;
+		GUI.color=color+new Color(0,0,0,-color.a+ConcealStopButtonAlpha());
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),buttonShadow,ScaleMode.ScaleToFit,true);
 		GUI.DrawTexture (new Rect(w*buttonPosition.x, h*buttonPosition.y,w*0.1f,h*0.1f),stopButton,ScaleMode.ScaleToFit,true);
-		GUI.color=alpha;
+		GUI.color=color;
 	}
 	float ShowStopButtonAlpha(){
 			return Mathf.Min(Time.time-stopButtonShowTime,1f);
