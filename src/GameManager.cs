@@ -271,7 +271,7 @@ public class GameManager : MonoBehaviour {
 		goalTarget.AddComponent<RotationObject>();
 		goalTarget.SendMessage("MoveChildrenToCenter");
 		goalTarget.transform.eulerAngles = rotation;
-		goalTarget.transform.parent = GameObject.Find("runway" + (GetComponent<MapManager>().GetStage()+1)).transform.FindChild ("GoalTargetBox" + (GetComponent<MapManager>().GetTaretIndex()+1));
+		goalTarget.transform.parent = GameObject.Find("runway" + (GetComponent<MapManager>().GetStage()+1)).transform.FindChild ("GoalTargetBox" + (GetComponent<MapManager>().GetTargetIndex()+1));
 		goalTarget.transform.localPosition = new Vector3(0f, 8f, -20f);
 		goalTarget.transform.localScale = new Vector3 (3, 3, 3);
 

@@ -48,7 +48,7 @@ public class MapManager : MonoBehaviour {
 		return goalPrefabs[stage % goalPrefabs.Length];
 	}
 
-	public int GetTaretIndex() {
+	public int GetTargetIndex() {
 		return targetIndex;
 	}
 

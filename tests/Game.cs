@@ -102,7 +102,7 @@ static class Game {
 	public static void ClearStage() {
 		for (int box = 1; box <= 5; box++) {
 			Match();
-			WaitFor(() => Get<MapManager>().GetTaretIndex() >= box);
+			WaitFor(() => Get<MapManager>().GetTargetIndex() >= box);
 		}
 		WaitFor(() => Get<GUIManager>().mapFlag);
 	}

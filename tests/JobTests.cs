@@ -67,7 +67,7 @@ public class JobTests {
 		float z = Game.Main.transform.position.z;
 		Player.Wait(0.2f);
 		Assert.True(Game.Main.transform.position.z - z > 4);
-		Assert.True(Game.WaitFor(() => Game.Get<MapManager>().GetTaretIndex() == 1, 5));
+		Assert.True(Game.WaitFor(() => Game.Get<MapManager>().GetTargetIndex() == 1, 5));
 		Assert.False(Glass(1, 1).enabled);
 		Assert.True(Game.Printed("sound: success"));
 		Player.Wait(0.1f);
@@ -102,7 +102,7 @@ public class JobTests {
 		Player.Tap(320, 900);
 		Player.Wait(0.1f);
 		Assert.False(finger.Tap.activeSelf);
-		Assert.True(Game.WaitFor(() => Game.Get<MapManager>().GetTaretIndex() == 1, 5));
+		Assert.True(Game.WaitFor(() => Game.Get<MapManager>().GetTargetIndex() == 1, 5));
 		Assert.False(Glass(1, 1).enabled);
 		Assert.Equal(1, PlayerPrefs.GetInt("RotateTutorial"));
 	}
