@@ -73,7 +73,6 @@ public static class Scene {
 	static GameObject Effect(string name) {
 		GameObject effect = Shape(name, null, Vector3.zero);
 		Mesh mesh = new Mesh();
-		mesh.vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(-1, 1, 0), new Vector3(1, 1, 0) };
 		mesh.uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
 		effect.AddComponent<MeshFilter>().mesh = mesh;
 		effect.AddComponent<EF_CameraZoffset>().camOffset = 5;

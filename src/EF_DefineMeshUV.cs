@@ -24,10 +24,7 @@ public class EF_DefineMeshUV : MonoBehaviour {
 		
 		efMesh = efMeshFilter.mesh;
 		
-		Vector3[] vertices = efMesh.vertices;
-		Vector2[]  uv = new Vector2[vertices.Length];
-		
-		uv = efMesh.uv;
+		Vector2[] uv = efMesh.uv;
 		
 		for(int i = 0; i < uv.Length; i++) {
 			uv[i] = new Vector2((uv[i].x/tile_U)+(offset_U * unit_U), -(uv[i].y/tile_V + (offset_V*unit_V))); 

@@ -13,8 +13,6 @@ public class EF_LookAtCameraoffset : MonoBehaviour {
 	public Quaternion LookAtCam(Vector3 basePos)
 	{
 		GameObject cam = GameObject.FindGameObjectWithTag("MainCamera");
-		Quaternion rot = Quaternion.FromToRotation(Vector3.forward,cam.transform.position - basePos);
-		
-		return rot;
+		return Quaternion.FromToRotation(Vector3.forward,cam.transform.position - basePos);
 	}
 }

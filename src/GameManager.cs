@@ -104,7 +104,7 @@ public class GameManager : MonoBehaviour {
 		
 		GetComponent<CheckClear>().Reset();
 		CreateGoalTarget(GetComponent<CheckClear>().GetClearRotation ());
-		GetComponent<CameraManager>().StartCoroutine("MoveFor", GetComponent<MapManager>().StartRotation() * new Vector3(0f, 0f, 1f));
+		GetComponent<CameraManager>().StartCoroutine("MoveFor", GetComponent<MapManager>().StartRotation() * Vector3.forward);
 		
 		GetComponent<CheckClear> ().OnTargetClear = OnTargetClear;
 
@@ -285,7 +285,7 @@ public class GameManager : MonoBehaviour {
 			GameObject glass = Instantiate (glassPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			glass.transform.parent = GameObject.Find("runway"+(GetComponent<MapManager>().GetStage()+1)).transform.FindChild ("GoalTargetBox"+(i+1));
 			glass.transform.localPosition = Vector3.zero;
-			glass.transform.localEulerAngles = new Vector3 (0, 0, 0);
+			glass.transform.localEulerAngles = Vector3.zero;
 			glass.transform.localScale = new Vector3(2.0f, 2.1f, 83.3334f);
 			glasses.Add(glass);
 		}

@@ -34,7 +34,7 @@ public class GooglePlayGamesScript : MonoBehaviour {
 	public void Achievement(int i)
 	{
 		if (accessFlag == true) {
-			(Social.Active as GooglePlayGames.PlayGamesPlatform).IncrementAchievement (ids [i-1], 5, (bool succecc) => {
+			(Social.Active as GooglePlayGames.PlayGamesPlatform).IncrementAchievement (ids [i-1], 5, (bool success) => {
 				Social.ShowAchievementsUI ();
 			});
 		}

@@ -97,8 +97,8 @@ public class ScoreManager : MonoBehaviour {
     /// 0 when the bar is at the icon's left edge and 1 at its right edge. For example, a bar at the
     /// icon centre gives (0 + 0.25) / 0.5 = 0.5.
     /// </summary>
-    private float ratio(float ScoreInitialX) {
-        return (Bar.transform.localPosition.x - ScoreInitialX + scoreWidth) / (2 * scoreWidth);
+    private float ratio(float centerX) {
+        return (Bar.transform.localPosition.x - centerX + scoreWidth) / (2 * scoreWidth);
     }
 
     public IEnumerator KeepScore() {

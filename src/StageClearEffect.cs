@@ -57,7 +57,7 @@ public class StageClearEffect : MonoBehaviour {
             runways[i] = GameObject.Find("runway" + (i + 1));
         }
 
-        mapManager = this.GetComponent<MapManager>();
+        mapManager = GetComponent<MapManager>();
         guiManager = GetComponent<GUIManager>();
 
         diffuse = Shader.Find("Unlit/Texture");
@@ -78,7 +78,7 @@ public class StageClearEffect : MonoBehaviour {
 
         // Effects play only when the new score beats the stored best for this stage. Either way,
         // the GUI buttons are reset at the end.
-        if (score > UnityEngine.PlayerPrefs.GetInt("scoreInStage" + GetComponent<MapManager>().GetStage())) {
+        if (score > PlayerPrefs.GetInt("scoreInStage" + GetComponent<MapManager>().GetStage())) {
             for (int i = 0; i < score; i++) {
                 // Icons and stars are counted from the other end: with score 3, i = 0 uses
                 // scores[2] and wall 0. There are only five star positions, so score must be 5 or

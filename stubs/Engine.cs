@@ -203,15 +203,13 @@ public class Texture : Object {
 	public TextureWrapMode wrapMode;
 }
 
-// Like Unity, vertices and uv are read and written as copies.
+// Like Unity, uv is read and written as a copy.
 public class Mesh : Object {
-	Vector3[] v = new Vector3[0];
 	Vector2[] u = new Vector2[0];
 	internal MeshFilter owner;
-	public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])value.Clone(); }
 	public Vector2[] uv { get => (Vector2[])u.Clone(); set => u = (Vector2[])value.Clone(); }
 	public Mesh() { }
-	internal Mesh(Mesh m) { name = m.name; v = m.vertices; u = m.uv; }
+	internal Mesh(Mesh m) { name = m.name; u = m.uv; }
 }
 
 public class MeshFilter : Component {
